@@ -149,10 +149,27 @@ namespace MSCommLib
         [DispId(-552)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         public virtual extern void AboutBox();
+
+        public virtual extern event _DCMSCommCtrlEvents_OnCommEventHandler OnComm;
     }
 
     [ComVisible(false)]
     public delegate void _DCMSCommCtrlEvents_OnCommEventHandler();
+
+    [ComEventInterface(typeof(_DCMSCommCtrlEvents), typeof(_DCMSCommCtrlEvents_EventProvider))]
+    [TypeLibType((short)16)]
+    [ComVisible(false)]
+    public interface _DCMSCommCtrlEvents_Event
+    {
+        event _DCMSCommCtrlEvents_OnCommEventHandler OnComm;
+    }
+
+    [ComImport]
+    [Guid("648A5601-2C6E-101B-82B6-000000000014")]
+    [CoClass(typeof(MSCommClass))]
+    public interface MSComm : _DCMSCommCtrl, _DCMSCommCtrlEvents_Event
+    {
+    }
 
     [Guid("648A5601-2C6E-101B-82B6-000000000014")]
     [TypeLibType((short)16)]
