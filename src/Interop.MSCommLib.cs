@@ -133,7 +133,7 @@ namespace MSCommLib
 
         public void Dispose()
         {
-            this.Finalize();
+            this.UnadviseAll();
             GC.SuppressFinalize((object) this);
         }
     }

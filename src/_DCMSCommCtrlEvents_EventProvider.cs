@@ -18,7 +18,12 @@ namespace MSCommLib
             }
         }
 
-        public void Finalize()
+        ~_DCMSCommCtrlEvents_EventProvider()
+        {
+            this.UnadviseAll();
+        }
+
+        private void UnadviseAll()
         {
             Monitor.Enter(this);
             try

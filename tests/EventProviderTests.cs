@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using MSCommLib;
 using Xunit;
@@ -13,8 +14,13 @@ public class EventProviderTests
 
     public EventProviderTests()
     {
+        this.comm = this.CreateProvider();
+    }
+
+    private _DCMSCommCtrlEvents_Event CreateProvider()
+    {
         Type providerType = typeof(_DCMSCommCtrlEvents_Event).GetCustomAttribute<ComEventInterfaceAttribute>().EventProvider;
-        this.comm = (_DCMSCommCtrlEvents_Event) Activator.CreateInstance(providerType, (object) this.control);
+        return (_DCMSCommCtrlEvents_Event) Activator.CreateInstance(providerType, (object) this.control);
     }
 
     private void First()
@@ -59,5 +65,21 @@ public class EventProviderTests
         this.control.RaiseOnComm();
         Assert.Equal(0, this.first);
         Assert.Equal(0, this.second);
+    }
+
+    [Fact]
+    public void CollectedProviderUnadvisesEverySink()
+    {
+        this.SubscribeThroughDroppedProvider();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        this.control.RaiseOnComm();
+        Assert.Equal(0, this.first);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void SubscribeThroughDroppedProvider()
+    {
+        this.CreateProvider().OnComm += this.First;
     }
 }
