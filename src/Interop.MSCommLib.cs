@@ -49,25 +49,7 @@ namespace MSCommLib
         private void Init()
         {
             System.Runtime.InteropServices.ComTypes.IConnectionPoint cp = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
-            Guid riid = new Guid(new byte[16]
-            {
-                (byte) 2,
-                (byte) 86,
-                (byte) 138,
-                (byte) 100,
-                (byte) 110,
-                (byte) 44,
-                (byte) 27,
-                (byte) 16,
-                (byte) 130,
-                (byte) 182,
-                (byte) 0,
-                (byte) 0,
-                (byte) 0,
-                (byte) 0,
-                (byte) 0,
-                (byte) 20
-            });
+            Guid riid = typeof(_DCMSCommCtrlEvents).GUID;
             this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out cp);
             this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) cp;
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
