@@ -9,7 +9,7 @@ public static class Program
     {
         MSCommControl control = new MSCommControl();
         Type providerType = typeof(_DCMSCommCtrlEvents_Event).GetCustomAttribute<ComEventInterfaceAttribute>().EventProvider;
-        _DCMSCommCtrlEvents_Event comm = (_DCMSCommCtrlEvents_Event) Activator.CreateInstance(providerType, (object) control);
+        _DCMSCommCtrlEvents_Event comm = (_DCMSCommCtrlEvents_Event) Activator.CreateInstance(providerType, control);
         int first = 0;
         int second = 0;
         _DCMSCommCtrlEvents_OnCommEventHandler firstHandler = () => Console.WriteLine("first handler: OnComm #" + ++first);

@@ -32,7 +32,7 @@ namespace MSCommLib
                     return;
                 foreach (_DCMSCommCtrlEvents_SinkHelper ctrlEventsSinkHelper in this.m_aEventSinkHelpers)
                     this.m_ConnectionPoint.Unadvise(ctrlEventsSinkHelper.m_dwCookie);
-                Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+                Marshal.ReleaseComObject(this.m_ConnectionPoint);
             }
             catch (Exception)
             {

@@ -13,7 +13,7 @@ public class MSCommControl : IConnectionPointContainer, IConnectionPoint
 
     public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP)
     {
-        ppCP = riid == typeof(_DCMSCommCtrlEvents).GUID ? (IConnectionPoint) this : (IConnectionPoint) null;
+        ppCP = riid == typeof(_DCMSCommCtrlEvents).GUID ? this : null;
     }
 
     public void Advise(object pUnkSink, out int pdwCookie)

@@ -20,7 +20,7 @@ public class EventProviderTests
     private _DCMSCommCtrlEvents_Event CreateProvider()
     {
         Type providerType = typeof(_DCMSCommCtrlEvents_Event).GetCustomAttribute<ComEventInterfaceAttribute>().EventProvider;
-        return (_DCMSCommCtrlEvents_Event) Activator.CreateInstance(providerType, (object) this.control);
+        return (_DCMSCommCtrlEvents_Event) Activator.CreateInstance(providerType, this.control);
     }
 
     private void First()
